@@ -1,4 +1,5 @@
 using MediatR;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Windows;
@@ -10,6 +11,11 @@ namespace BriteNo
     /// </summary>
     public partial class App : Application
     {
+        /// <summary>
+        /// The mediator that the views send their requests through, built at startup.
+        /// </summary>
+        public static IMediator Mediator { get; private set; }
+
         private void App_Exit(object sender, ExitEventArgs e)
         {
             // Persists settings changed during the session, including the language chosen through
@@ -41,6 +47,12 @@ namespace BriteNo
                 };
                 return settings;
             };
+
+            // Registers every request and notification handler of this assembly.
+            Mediator = new ServiceCollection()
+                .AddMediatR(cfg => cfg.RegisterServicesFromAssembly(typeof(App).Assembly))
+                .BuildServiceProvider()
+                .GetRequiredService<IMediator>();
         }
     }
 }

@@ -9,6 +9,10 @@ namespace BriteNo
     /// </summary>
     public partial class MonitorSettings : Window
     {
+        // The bound text boxes write into the settings at once, so Cancel puts these back.
+        private readonly int pingTimeoutSec = Properties.Settings.Default.PingTimeoutSec;
+        private readonly int scanPortTimeoutSec = Properties.Settings.Default.ScanPortTimeoutSec;
+
         public MonitorSettings()
         {
             InitializeComponent();
@@ -16,6 +20,8 @@ namespace BriteNo
 
         private void cancel_Click(object sender, RoutedEventArgs e)
         {
+            Properties.Settings.Default.PingTimeoutSec = pingTimeoutSec;
+            Properties.Settings.Default.ScanPortTimeoutSec = scanPortTimeoutSec;
             DialogResult = true;
         }
 

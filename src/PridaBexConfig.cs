@@ -149,7 +149,7 @@ namespace BriteNo
             try
             {
                 // A URL without a port, or with a non-numeric one, leaves port at 0.
-                port = Convert.ToInt16(serverUrl.Replace("http://", "").Replace("tcp://", "").Split(':')[1].Trim());
+                port = Convert.ToInt32(serverUrl.Replace("http://", "").Replace("tcp://", "").Split(':')[1].Trim());
             }
             catch (Exception)
             { }

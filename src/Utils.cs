@@ -105,7 +105,7 @@ namespace BriteNo
 
                 stream.ReadTimeout = timeout_ms;
                 // A single read of up to 1028 bytes. A longer reply, or one split across packets,
-                // is cut off, and unused buffer bytes come back as '\0' characters.
+                // is cut off.
                 return await stream.ReadAsync(1028, ct);
             }
         }

@@ -10,10 +10,9 @@ namespace BriteNo.Extensions
         public static async Task<string> ReadAsync(this Stream stream, int toRead = 1024, CancellationToken cancellationToken = default(CancellationToken))
         {
             byte[] readBuffer = new byte[toRead];
-            // The count actually read is ignored and the whole buffer is decoded, so unfilled
-            // bytes decode as '\0'. ASCII turns bytes above 127 into '?'.
-            await stream.ReadAsync(readBuffer, 0, readBuffer.Length, cancellationToken);
-            return Encoding.ASCII.GetString(readBuffer);
+            // Only the bytes actually read are decoded. ASCII turns bytes above 127 into '?'.
+            int count = await stream.ReadAsync(readBuffer, 0, readBuffer.Length, cancellationToken);
+            return Encoding.ASCII.GetString(readBuffer, 0, count);
         }
 
         public static async Task WriteAsync(this Stream stream, string message, CancellationToken cancellationToken = default(CancellationToken))

@@ -1,5 +1,4 @@
 using BriteNo.Extensions;
-using BriteNo.Utils;
 using log4net;
 using MediatR;
 using Newtonsoft.Json;

@@ -31,6 +31,7 @@ namespace BriteNo.View
 
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
+            PoolStatusControl.TestConnectivity(App.Mediator);
         }
 
         private void setLanguage()

@@ -104,6 +104,15 @@ namespace BriteNo.View
             PoolConnectivityTestMenu.ItemsSource = MenuItems;
         }
 
+        /// <summary>
+        /// Click bubbles up through the parent items, so only the clicked item's Execute runs.
+        /// </summary>
+        private void MenuItem_Click(object sender, RoutedEventArgs e)
+        {
+            ((e.OriginalSource as MenuItem)?.DataContext as MenuItemViewModel)?.Execute?.Invoke();
+            e.Handled = true;
+        }
+
         private void LoadDummyItemsInDesinerMode()
         {
             MenuItems = new ObservableCollection<MenuItemViewModel>() {

@@ -1,5 +1,10 @@
+using BriteNo.Message;
+using MediatR;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace BriteNo.View
 {
@@ -96,9 +101,32 @@ namespace BriteNo.View
                 if (value != isSelected)
                 {
                     isSelected = value;
-                    OnPropertyChanged("Selected");
+                    OnPropertyChanged("IsSelected");
                 }
             }
+        }
+
+
+        /// <summary>
+        /// Tests every pool of the coin. Status is Success when every pool answered Stratum on its
+        /// port, Failed when none did, PartialSuccess in between and Unknown when the coin has no
+        /// pools. Then each report is published for upload, which leaves Status as it is.
+        /// </summary>
+        public async Task<IList<ConnectivityReportDTO>> TestAsync(IMediator mediator, CancellationToken ct)
+        {
+            State = RunningState.Running;
+            var reports = (await new ConnectivityTestContext(mediator).GetConnectivityReportDTOsAsync(Coin, PridaBexConfig.GetUniqueTestID(), ct)).ToList();
+            var passed = reports.Count(x => x.IsScanPortSuccess && x.IsMiningSupported);
+            Status = reports.Count == 0 ? ConnectionStatus.Unknown
+                : passed == reports.Count ? ConnectionStatus.Success
+                : passed == 0 ? ConnectionStatus.Failed
+                : ConnectionStatus.PartialSuccess;
+            State = RunningState.Finished;
+            foreach (var report in reports)
+            {
+                await mediator.Publish(new UploadNotificationMessage() { Data = report }, ct);
+            }
+            return reports;
         }
 
 

@@ -11,6 +11,7 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -56,6 +57,17 @@ namespace BriteNo.View
             // Coins keep config order, and coins not in the selection are hidden, not removed.
             var items = this.poolConnectionStatusCollection.Where(x => SelectedCoins.Contains(x.Coin));
             this.ConnectivityTestItemsControl.ItemsSource = items;
+        }
+
+        /// <summary>
+        /// Starts the test of every coin row shown; each row's dot follows its own test.
+        /// </summary>
+        public void TestConnectivity(IMediator mediator)
+        {
+            foreach (var row in this.ConnectivityTestItemsControl.ItemsSource.Cast<PoolConnectionStatus>().ToList())
+            {
+                _ = row.TestAsync(mediator, CancellationToken.None);
+            }
         }
     }
 }

@@ -1,0 +1,8 @@
+namespace BriteNo.Commands
+{
+    public interface IError
+    {
+        string Code { get; }
+        string Message { get; }
+    }
+}

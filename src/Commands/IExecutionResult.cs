@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace BriteNo.Commands
+{
+    public interface IExecutionResult
+    {
+        bool IsSuccess { get; }
+        IReadOnlyCollection<IError> Errors { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace BriteNo.View
+{
+    public enum ConnectionStatus
+    {
+        Unknown,
+        Success,
+        Failed,
+        PartialSuccess
+    }
+}

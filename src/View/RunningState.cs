@@ -1,0 +1,9 @@
+namespace BriteNo.View
+{
+    public enum RunningState
+    {
+        Init,
+        Running,
+        Finished
+    }
+}
