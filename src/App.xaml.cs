@@ -2,6 +2,7 @@ using MediatR;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using System.Collections.Generic;
+using System.Net.NetworkInformation;
 using System.Windows;
 
 namespace BriteNo
@@ -43,7 +44,7 @@ namespace BriteNo
                 settings.Converters = new List<JsonConverter>
                 {
                     new IPAddressConverter(),
-                    new PingReplyJsonConverter()
+                    new PingReplyJsonConverter(typeof(PingReply))
                 };
                 return settings;
             };

@@ -23,6 +23,7 @@ namespace BriteNo
                 // returned stream.
                 if (!response.IsSuccessStatusCode)
                 {
+                    response.Dispose();
                     return null;
                 }
                 return await response.Content.ReadAsStreamAsync();

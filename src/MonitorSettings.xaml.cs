@@ -22,7 +22,7 @@ namespace BriteNo
         {
             Properties.Settings.Default.PingTimeoutSec = pingTimeoutSec;
             Properties.Settings.Default.ScanPortTimeoutSec = scanPortTimeoutSec;
-            DialogResult = true;
+            DialogResult = false;
         }
 
         private void confirm_Click(object sender, RoutedEventArgs e)

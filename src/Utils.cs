@@ -23,9 +23,16 @@ namespace BriteNo
             // interface, whose address is then read back.
             using (Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.IP))
             {
-                // connect to Google DNS service
-                socket.Connect("8.8.8.8", 65530);
-                localIP = (socket.LocalEndPoint as IPEndPoint).Address.ToString();
+                try
+                {
+                    // connect to Google DNS service
+                    socket.Connect("8.8.8.8", 65530);
+                    localIP = (socket.LocalEndPoint as IPEndPoint).Address.ToString();
+                }
+                catch (SocketException)
+                {
+                    // No route out: the loopback address above is returned.
+                }
             }
 
             return localIP;
@@ -47,14 +54,16 @@ namespace BriteNo
         public async static Task<TcpClient> TCPConnectAsync(string host, int port, double timeout_ms, CancellationToken ct)
         {
             var cancellationCompletionSource = new TaskCompletionSource<bool>();
+            TcpClient client = null;
 
             try
             {
                 // The timeout is enforced by racing the connect against a token that fires after
-                // timeout_ms.
-                using (var cts = new CancellationTokenSource(TimeSpan.FromMilliseconds(timeout_ms)))
+                // timeout_ms or when the caller cancels ct.
+                using (var cts = CancellationTokenSource.CreateLinkedTokenSource(ct))
                 {
-                    var client = new TcpClient();
+                    cts.CancelAfter(TimeSpan.FromMilliseconds(timeout_ms));
+                    client = new TcpClient();
 
                     var task = client.ConnectAsync(host, port);
 
@@ -80,6 +89,8 @@ namespace BriteNo
             }
             catch (Exception)
             {
+                // A failed connect closes the client, since the caller never gets it.
+                client?.Close();
                 throw;
             }
 
@@ -104,9 +115,12 @@ namespace BriteNo
                 await stream.WriteAsync(cmd, ct);
 
                 stream.ReadTimeout = timeout_ms;
-                // A single read of up to 1028 bytes. A longer reply, or one split across packets,
-                // is cut off.
-                return await stream.ReadAsync(1028, ct);
+                // Async reads ignore ReadTimeout, so the stream is closed once it has passed. The
+                // reply is read up to its first line end or 1028 bytes; a longer one is cut off.
+                using (new Timer(_ => stream.Close(), null, timeout_ms, Timeout.Infinite))
+                {
+                    return await stream.ReadAsync(1028, ct);
+                }
             }
         }
 
@@ -157,16 +171,16 @@ namespace BriteNo
             PingReply reply = null;
             try
             {
-                Ping oPing = new Ping();
+                using (Ping oPing = new Ping())
+                {
+                    PingOptions oPingOptions = new PingOptions();
+                    oPingOptions.DontFragment = true;
 
-                PingOptions oPingOptions = new PingOptions();
-                oPingOptions.DontFragment = true;
-
-                // Sends a 32-byte ASCII payload with DontFragment set.
-                string sData = "testtesttesttesttesttesttesttest";
-                byte[] bData = Encoding.ASCII.GetBytes(sData);
-                reply = oPing.Send(strIP, timeout, bData, oPingOptions);
-                oPing.Dispose();
+                    // Sends a 32-byte ASCII payload with DontFragment set.
+                    string sData = "testtesttesttesttesttesttesttest";
+                    byte[] bData = Encoding.ASCII.GetBytes(sData);
+                    reply = oPing.Send(strIP, timeout, bData, oPingOptions);
+                }
             }
             catch (PingException e)
             {

@@ -9,6 +9,9 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
@@ -76,6 +79,36 @@ namespace BriteNo.Tests
             Assert.Matches("^\\{\"id\":1,\"result\":\\[.+\\],\"error\":null\\}\n$", result.ResponseData);
         }
 
+        [Theory]
+        [InlineData(true, new[] { "{\"id\":1,\"result\":[],", "\"error\":null}\n" })] // the reply comes in two reads
+        [InlineData(false, new string[0])] // the port never answers, so the read times out
+        public async Task PortScanReadsTheReplyLineWithinTheTimeout(bool stratum, string[] parts)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var scan = Mediator.Send(new ScanPortRequest("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, 1000, "{}\n"));
+            using (var client = await listener.AcceptTcpClientAsync())
+            {
+                foreach (var part in parts)
+                {
+                    await client.GetStream().WriteAsync(Encoding.ASCII.GetBytes(part));
+                    await Task.Delay(200);
+                }
+                var result = await scan.WaitAsync(TimeSpan.FromSeconds(5));
+                Assert.Equal((stratum, stratum), (result.IsPortOpen, result.IsStratumSupported));
+            }
+            listener.Stop();
+        }
+
+        [Fact]
+        public async Task UnresolvablePoolGetsAPingErrorAndAScanError()
+        {
+            var pool = PridaBexConfig.CreatePoolSetting("stratum+tcp://no-such-host.invalid:39333", "BTC");
+            var details = JObject.Parse((await new ConnectivityTestContext(Mediator).GetConnectivityReportDTO(pool, CancellationToken.None)).Details);
+            Assert.Null(details["external"]);
+            Assert.Equal(("PingException", "SocketException"), ((string)details["ping"]["error"][0]["Code"], (string)details["scan"]["error"][0]["Code"]));
+        }
+
         [Fact]
         public void ScanPortResultReadsTheFirstLineAsStratum()
         {
@@ -99,7 +132,7 @@ namespace BriteNo.Tests
             var json = result.ToJson();
 
             Assert.False(result.IsSuccess);
-            Assert.Equal(30, result.TracedRoutes.Count);
+            Assert.Equal(32, result.TracedRoutes.Count);
             Assert.Equal(result.Reply.Status.ToString(), (string)json["status"]);
             Assert.Equal("PingError", (string)json["error"][0]["Code"]);
         }

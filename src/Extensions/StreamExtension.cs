@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Text;
 using System.Threading;
@@ -10,8 +11,14 @@ namespace BriteNo.Extensions
         public static async Task<string> ReadAsync(this Stream stream, int toRead = 1024, CancellationToken cancellationToken = default(CancellationToken))
         {
             byte[] readBuffer = new byte[toRead];
-            // Only the bytes actually read are decoded. ASCII turns bytes above 127 into '?'.
-            int count = await stream.ReadAsync(readBuffer, 0, readBuffer.Length, cancellationToken);
+            // Reads on until a line ends, the buffer is full or the other end closes, and decodes
+            // only the bytes read. ASCII turns bytes above 127 into '?'.
+            int count = 0, read;
+            do
+            {
+                read = await stream.ReadAsync(readBuffer, count, readBuffer.Length - count, cancellationToken);
+                count += read;
+            } while (read > 0 && count < readBuffer.Length && Array.IndexOf(readBuffer, (byte)'\n', 0, count) < 0);
             return Encoding.ASCII.GetString(readBuffer, 0, count);
         }
 

@@ -6,6 +6,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.NetworkInformation;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -29,7 +30,7 @@ namespace BriteNo.Message
                 settings.Converters = new List<JsonConverter>
                 {
                     new IPAddressConverter(),
-                    new PingReplyJsonConverter()
+                    new PingReplyJsonConverter(typeof(PingReply))
                 };
 
                 return settings;
@@ -67,7 +68,7 @@ namespace BriteNo.Message
                 ScanPortResult scanRes = await scanTask;
 
                 resultDto.IsPingSuccess = pingResult.IsSuccess;
-                resultDto.RoundTripTime = pingResult.Reply.RoundtripTime;
+                resultDto.RoundTripTime = pingResult.Reply?.RoundtripTime ?? 0;
                 // The address that replied is preferred over the configured host name.
                 resultDto.PoolIPAddress = pingResult?.Reply?.Address.ToString() ?? pool.HostName;
                 resultDto.IsScanPortSuccess = scanRes.IsPortOpen;

@@ -36,15 +36,15 @@ namespace BriteNo.Message
                 if (reply.Status != IPStatus.Success)
                 {
                     log.InfoFormat("Tracing routes for {0} ...", request.HostOrIP);
-                    routes = await TraceRoute.GetTraceRouteAsync(request.HostOrIP, request.TimeoutMilliseconds, 30);
+                    routes = await TraceRoute.GetTraceRouteAsync(request.HostOrIP, request.TimeoutMilliseconds, request.Ttl);
                     log.InfoFormat("Traced routes :[ {0} ]", string.Join(",", routes.IPList()));
                 }
 
                 return new PingResult(reply, routes);
             }
-            catch (AggregateException ex)
+            catch (Exception ex)
             {
-                var errors = ex.InnerExceptions.Select(x => Error.FromException(x));
+                var errors = new[] { Error.FromException(ex) };
                 log.ErrorFormat("Error on Ping {0} - {1}", request.HostOrIP, errors.First().ToString());
 
                 return new PingResult(reply, routes, errors);

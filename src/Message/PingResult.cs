@@ -31,7 +31,7 @@ namespace BriteNo.Message
             TracedRoutes = (routes ?? Enumerable.Empty<PingReply>()).ToList();
             // The supplied errors are copied first, then any ping status error is appended.
             this._errors = errors.ToList();
-            if (ping.Status != IPStatus.Success)
+            if (ping != null && ping.Status != IPStatus.Success)
             {
                 _errors.Add(new Error("PingError", ping.Status.ToString()));
             }
@@ -65,12 +65,12 @@ namespace BriteNo.Message
                 {
                     var lastAddressStr = ipList?.LastOrDefault() ?? "0.0.0.0";
                     jobject.Add(new JProperty("lroute", lastAddressStr));
-                    jobject.Add(new JProperty("status", Reply.Status));
+                    jobject.Add(new JProperty("status", Reply?.Status));
                 }
             } else 
             {
                 jobject.Add(new JProperty("routes", ipList));
-                jobject.Add(new JProperty("status", Reply.Status));
+                jobject.Add(new JProperty("status", Reply?.Status));
             }
 
             if(Errors.Any())
