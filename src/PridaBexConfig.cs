@@ -66,7 +66,7 @@ namespace BriteNo
                 CoinList.Add(coins);
                 // The lambda fills Pools and poolToCoin as a side effect. The trailing ToList
                 // forces it to run; without it nothing would be stored.
-                var urlList = coins.Split('/').Select(coin => coin.ToUpper()).Select(coin =>
+                coins.Split('/').Select(coin => coin.ToUpper()).Select(coin =>
                 {
                     List<string> urls = new List<string>();
                     string[] urlAttrs = new string[] { element.GetAttribute("pool1"), element.GetAttribute("pool2"), element.GetAttribute("pool3") };

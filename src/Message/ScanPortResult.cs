@@ -39,7 +39,7 @@ namespace BriteNo.Message
                 try
                 {
                     // The parsed value is discarded. Only whether parsing succeeded matters.
-                    var result = JsonConvert.DeserializeObject<StratumResponse>(commands[0]);
+                    JsonConvert.DeserializeObject<StratumResponse>(commands[0]);
                     IsStratumSupported = true;
                 } catch (Exception ex)
                 {
