@@ -41,7 +41,7 @@ namespace BriteNo
         public static bool IsValidPortNumber(int port)
         {
             // Accepts 1 through 65534.
-            return port > 0 && port < 65535;
+            return port > 0 && port < IPEndPoint.MaxPort;
         }
 
         /// <summary>
