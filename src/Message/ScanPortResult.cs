@@ -48,7 +48,7 @@ namespace BriteNo.Message
             }
 
             // Latency stays 0 unless the three-argument constructor sets it.
-            Latency = 0.0f;
+            Latency = 0.0;
         }
 
         public ScanPortResult(string data, double latency, IEnumerable<IError> errors):this(data)
